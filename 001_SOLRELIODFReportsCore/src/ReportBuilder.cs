@@ -164,10 +164,10 @@ public class ReportBuilder
             {
                 case TypeCode.Char:
                 case TypeCode.String:
-                    writer.WriteText(obj as string, isSubTot ? XlsStyles.SubToTaltext : XlsStyles.Normal);
+                    writer.WriteText(obj as string, isSubTot ? XlsStyles.FooterText : XlsStyles.Normal);
                     break;
                 case TypeCode.DateTime:
-                    writer.WriteDate(obj as DateTime?,isSubTot? XlsStyles.SubToTaltdate : XlsStyles.Literal3);
+                    writer.WriteDate(obj as DateTime?,isSubTot? XlsStyles.FooterDate : XlsStyles.NormalDate);
                     break;
                 case TypeCode.Boolean:
                 case TypeCode.SByte:
@@ -178,12 +178,12 @@ public class ReportBuilder
                 case TypeCode.UInt32:
                 case TypeCode.Int64:
                 case TypeCode.UInt64:
-                    writer.WriteNumber(obj,isSubTot ? XlsStyles.SubToTalnumber : XlsStyles.Number);
+                    writer.WriteNumber(obj,isSubTot ? XlsStyles.FooterInt : XlsStyles.NormalInt);
                     break;
                 case TypeCode.Single:
                 case TypeCode.Double:
                 case TypeCode.Decimal:
-                    writer.WriteNumber(obj,isSubTot ? XlsStyles.SubToTalprice: XlsStyles.Price);
+                    writer.WriteNumber(obj,isSubTot ? XlsStyles.FooterNumber: XlsStyles.NormalNumber);
                     break;
                 case TypeCode.Object:
                     // Among object-typed values, only byte arrays are written, and they are

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using Color = DocumentFormat.OpenXml.Spreadsheet.Color;
@@ -174,10 +175,10 @@ namespace SOLRELIO.DFReportsCore
         }
 
         /// <summary>
-        /// Together with the checks below, this lets an image be inserted at most once. Null or
-        /// empty bytes insert nothing and leave a later call free to insert.
+        /// Together with the checks below, this lets an image be inserted at most once per
+        /// writer. Null or empty bytes insert nothing and leave a later call free to insert.
         /// </summary>
-        private static bool _isDone;
+        private bool _isDone;
 
         public void WriteImage(byte[]? imageBytes)
         {

@@ -191,7 +191,7 @@ namespace SOLRELIO.DFReportsCore.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to L&apos;élément &apos;{0}&apos; est manquant dans le fichier &apos;{1}&apos;..
+        ///   Looks up a localized string similar to L&apos;élément &apos;{0}&apos; est manquant..
         /// </summary>
         internal static string ErrXmlMissingTag {
             get {
