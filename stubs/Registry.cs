@@ -19,7 +19,7 @@ internal static class Registry
     }
 }
 
-internal sealed class RegistryKey(string? folder) : IDisposable
+internal sealed class RegistryKey(string? folder)
 {
     private readonly string? _folder = folder;
 
@@ -48,9 +48,5 @@ internal sealed class RegistryKey(string? folder) : IDisposable
     {
         if (_folder == null || !Directory.Exists(_folder)) return [];
         return Directory.GetFiles(_folder).Select(Path.GetFileName).OfType<string>().ToArray();
-    }
-
-    public void Dispose()
-    {
     }
 }

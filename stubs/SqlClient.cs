@@ -78,12 +78,10 @@ internal sealed class SqlCommand(SqliteCommand command) : IDisposable
         bool inString = false;
         foreach (var line in sql.Split('\n'))
         {
-            var words = Regex.Matches(line, @"[A-Za-z_]+").Select(m => m.Value.ToUpperInvariant()).ToArray();
             var text = statement.ToString().TrimEnd();
             var previous = Regex.Match(text, @"[A-Za-z_]+$").Value.ToUpperInvariant();
-            var first = Regex.Match(text, @"^\s*[A-Za-z_]+").Value.Trim().ToUpperInvariant();
-            if (!inString && depth == 0 && words.Length > 0 && line.TrimStart().ToUpperInvariant().StartsWith(words[0])
-                && StatementVerbs.Contains(words[0]) && text.Length > 0 && !text.EndsWith(';')
+            var first = FirstWord(text);
+            if (!inString && depth == 0 && StatementVerbs.Contains(FirstWord(line)) && text.Length > 0 && !text.EndsWith(';')
                 && !ContinuingWords.Contains(previous) && first != "INSERT" && first != "WITH")
             {
                 result.Append(text).Append(";\n");
@@ -99,6 +97,8 @@ internal sealed class SqlCommand(SqliteCommand command) : IDisposable
         }
         return result.Append(statement.ToString().TrimEnd('\n')).ToString();
     }
+
+    private static string FirstWord(string text) => Regex.Match(text, @"^\s*([A-Za-z_]+)").Groups[1].Value.ToUpperInvariant();
 }
 
 internal sealed class SqlParameterCollection(SqliteParameterCollection parameters)
