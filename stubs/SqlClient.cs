@@ -3,7 +3,8 @@
 // est le fichier de la base du dossier (créée à partir de stubs/dossier.sql).
 // Ce que SQL Server fait et que SQLite ne fait pas, le substitut le fait :
 // - un lot peut enchaîner plusieurs instructions sans ';' (une par ligne de début) ;
-// - chaque valeur a le type .NET que SQL Server donne au type déclaré de la colonne.
+// - chaque valeur a le type .NET que SQL Server donne au type déclaré de la colonne, ou, pour une
+//   colonne CAST(expr AS type) du premier SELECT de l'instruction, à ce type.
 using System.Data.Common;
 using System.Globalization;
 using System.Text;
@@ -52,7 +53,7 @@ internal sealed class SqlCommand(SqliteCommand command) : IDisposable
 
     public SqlParameterCollection Parameters => new(_command.Parameters);
 
-    public SqlDataReader ExecuteReader() => new(_command.ExecuteReader());
+    public SqlDataReader ExecuteReader() => new(_command.ExecuteReader(), CastTypes(_command.CommandText));
 
     public object? ExecuteScalar()
     {
@@ -81,10 +82,10 @@ internal sealed class SqlCommand(SqliteCommand command) : IDisposable
             var text = statement.ToString().TrimEnd();
             var previous = Regex.Match(text, @"[A-Za-z_]+$").Value.ToUpperInvariant();
             var first = FirstWord(text);
-            if (!inString && depth == 0 && StatementVerbs.Contains(FirstWord(line)) && text.Length > 0 && !text.EndsWith(';')
-                && !ContinuingWords.Contains(previous) && first != "INSERT" && first != "WITH")
+            if (!inString && depth == 0 && StatementVerbs.Contains(FirstWord(line)) && text.Length > 0 && (text.EndsWith(';')
+                || !ContinuingWords.Contains(previous) && first != "INSERT" && first != "WITH"))
             {
-                result.Append(text).Append(";\n");
+                result.Append(text.TrimEnd(';')).Append(";\n");
                 statement.Clear();
             }
             foreach (var c in line)
@@ -99,6 +100,57 @@ internal sealed class SqlCommand(SqliteCommand command) : IDisposable
     }
 
     private static string FirstWord(string text) => Regex.Match(text, @"^\s*([A-Za-z_]+)").Groups[1].Value.ToUpperInvariant();
+
+    /// <summary>
+    /// Pour chaque instruction qui rend des lignes, le type de SQL Server de chaque colonne
+    /// CAST(expr AS type) de son premier SELECT (null pour les autres colonnes).
+    /// </summary>
+    private static List<Type?[]> CastTypes(string sql)
+    {
+        var result = new List<Type?[]>();
+        var masked = Mask(sql);
+        int start = 0;
+        foreach (var part in masked.Split(';'))
+        {
+            var select = Regex.Match(part, @"\b(SELECT|INSERT|UPDATE|DELETE)\b(\s+(DISTINCT|ALL)\b)?", RegexOptions.IgnoreCase);
+            if (select.Success && select.Groups[1].Value.Equals("SELECT", StringComparison.OrdinalIgnoreCase))
+            {
+                var list = select.Index + select.Length;
+                var end = Regex.Match(part[list..], @"\b(FROM|WHERE|GROUP|ORDER|UNION|EXCEPT|INTERSECT|LIMIT)\b", RegexOptions.IgnoreCase);
+                var types = new List<Type?>();
+                int column = list;
+                foreach (var item in part[list..(end.Success ? list + end.Index : part.Length)].Split(','))
+                {
+                    var cast = Regex.Match(sql.Substring(start + column, item.Length),
+                        @"^\s*CAST\s*\(.*\s+AS\s+([A-Za-z_0-9]+)\s*(\([^)]*\))?\s*\)\s*((AS\s+)?(\[[^\]]*\]|\w+))?\s*$",
+                        RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                    types.Add(cast.Success ? SqlDataReader.SqlServerType(cast.Groups[1].Value) : null);
+                    column += item.Length + 1;
+                }
+                result.Add([.. types]);
+            }
+            start += part.Length + 1;
+        }
+        return result;
+    }
+
+    /// <summary>Le texte, où les chaînes, les noms entre crochets et le contenu des parenthèses sont effacés.</summary>
+    private static string Mask(string sql)
+    {
+        var masked = new StringBuilder(sql.Length);
+        int depth = 0;
+        char quote = '\0';
+        foreach (var c in sql)
+        {
+            if (quote != '\0') { if (c == quote) quote = '\0'; }
+            else if (c is '\'' or '"') quote = c;
+            else if (c == '[') quote = ']';
+            else if (c == '(') depth++;
+            else if (c == ')') depth--;
+            masked.Append(quote == '\0' && depth == 0 && c != ')' ? c : ' ');
+        }
+        return masked.ToString();
+    }
 }
 
 internal sealed class SqlParameterCollection(SqliteParameterCollection parameters)
@@ -108,15 +160,21 @@ internal sealed class SqlParameterCollection(SqliteParameterCollection parameter
     public void AddWithValue(string parameterName, object? value) => _parameters.AddWithValue(parameterName, value);
 }
 
-internal sealed class SqlDataReader(SqliteDataReader reader) : IDisposable
+internal sealed class SqlDataReader(SqliteDataReader reader, List<Type?[]> castTypes) : IDisposable
 {
     private readonly SqliteDataReader _reader = reader;
+    private readonly List<Type?[]> _castTypes = castTypes;
+    private int _result;
 
     public int FieldCount => _reader.FieldCount;
 
     public bool Read() => _reader.Read();
 
-    public bool NextResult() => _reader.NextResult();
+    public bool NextResult()
+    {
+        _result++;
+        return _reader.NextResult();
+    }
 
     public string GetName(int i) => _reader.GetName(i);
 
@@ -140,12 +198,19 @@ internal sealed class SqlDataReader(SqliteDataReader reader) : IDisposable
     public void Dispose() => _reader.Dispose();
 
     /// <summary>
-    /// Le type .NET de SQL Server pour le type déclaré de la colonne (sans sa taille), ou null.
-    /// Une expression sans type déclaré prend la classe de stockage SQLite de sa valeur.
+    /// Le type .NET de SQL Server pour le type d'une colonne CAST(expr AS type) ou pour le type déclaré
+    /// de la colonne, ou null : une autre expression prend la classe de stockage SQLite de sa valeur.
     /// </summary>
     private Type? DeclaredType(int i)
     {
-        var name = _reader.GetDataTypeName(i).Split('(')[0].Trim().ToUpperInvariant();
+        var casts = _result < _castTypes.Count ? _castTypes[_result] : [];
+        return (casts.Length == FieldCount ? casts[i] : null) ?? SqlServerType(_reader.GetDataTypeName(i));
+    }
+
+    /// <summary>Le type .NET de SQL Server pour un type SQL (sans sa taille), ou null.</summary>
+    internal static Type? SqlServerType(string typeName)
+    {
+        var name = typeName.Split('(')[0].Trim().ToUpperInvariant();
         return name switch
         {
             "BIT" => typeof(bool),

@@ -138,6 +138,24 @@ public sealed class DfrContextTests : IDisposable
     }
 
     [Fact]
+    public void BuildReport_ReadsACastBitSubtotalFlagAsBool()
+    {
+        var context = Login();
+        var reports = _services.GetRequiredService<IReportRepository>();
+        var reportDef = reports.GetReportDef(WriteReport(Path.Combine(_root, "defs"), "Calcul", """
+            SELECT Client, MontantHT AS [Montant HT], CAST(0 AS BIT) AS IsSubTot FROM Factures WHERE Payee = 0 AND Numero > {Num}
+            UNION ALL
+            SELECT Client, SUM(MontantHT), CAST(1 AS BIT) FROM Factures WHERE Payee = 0 AND Numero > {Num} GROUP BY Client
+            ORDER BY Client, IsSubTot
+            """));
+        var file = Path.Combine(_root, "calcul.xlsx");
+        reports.BuildReport(reportDef, file, context.ConnectionString);
+        var rows = ReadCells(file);
+        Assert.Equal(new[] { "Dupont", "819.9" }, rows[7].Select(c => c.Text));
+        Assert.Equal(new[] { XlsStyles.FooterText, XlsStyles.FooterNumber }, rows[7].Select(c => (XlsStyles)c.Style));
+    }
+
+    [Fact]
     public void BuildReport_WritesNothingToDisplayWithoutRows()
     {
         var context = Login();
