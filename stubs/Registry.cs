@@ -19,7 +19,7 @@ internal static class Registry
     }
 }
 
-internal sealed class RegistryKey(string? folder)
+internal sealed class RegistryKey(string? folder) : IDisposable
 {
     private readonly string? _folder = folder;
 
@@ -49,4 +49,9 @@ internal sealed class RegistryKey(string? folder)
         if (_folder == null || !Directory.Exists(_folder)) return [];
         return Directory.GetFiles(_folder).Select(Path.GetFileName).OfType<string>().ToArray();
     }
+
+    /// <summary>
+    /// Rien à libérer : la clé n'est qu'un dossier.
+    /// </summary>
+    public void Dispose() { }
 }

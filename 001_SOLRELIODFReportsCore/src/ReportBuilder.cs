@@ -39,6 +39,8 @@ public class ReportBuilder
 
     public void Execute(string connectionString, string fileName)
     {
+        // Each call writes a new sheet, which has no columns yet.
+        _columnCount = 0;
         using (var writer = new XlsWriter(fileName))
         {
             using (var connection = new SqlConnection(connectionString))

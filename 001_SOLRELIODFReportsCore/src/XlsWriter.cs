@@ -168,6 +168,7 @@ namespace SOLRELIO.DFReportsCore
 
             var cell = new Cell()
             {
+                DataType = CellValues.String,
                 StyleIndex = (uint)style,
                 CellValue = new CellValue(num)
             };

@@ -63,15 +63,12 @@ public sealed class ReportDefTests : IDisposable
     {
         var file = Write("date", Def("Date", $"""<Jour Type="datetime" InitialValue="{initialValue}" />"""));
         var today = DateTime.Today;
-        int year = today.Year + years, month = today.Month + months, day = today.Day + days;
-        if (month is < 1 or > 12 || day < 1)
-        {
-            // Le modificateur ne change qu'une partie de la date : hors plage, la valeur est refusée.
-            Assert.Throws<ApplicationException>(() => ReportDefDao.GetReportDef(file));
-            return;
-        }
+        // Le mois voisin de janvier ou de décembre est dans l'année voisine, le jour voisin du
+        // premier ou du dernier jour dans le mois voisin.
+        var month = new DateTime(today.Year + years, today.Month, 1).AddMonths(months);
+        var day = Math.Min(today.Day + days, DateTime.DaysInMonth(month.Year, month.Month) + Math.Max(days, 0));
         var value = ReportDefDao.GetReportDef(file).Parameters[0].Value;
-        Assert.Equal(new DateTime(year, month, Math.Min(day, DateTime.DaysInMonth(year, month))), value);
+        Assert.Equal(month.AddDays(day - 1), value);
     }
 
     [Theory]

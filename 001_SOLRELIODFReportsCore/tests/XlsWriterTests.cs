@@ -28,6 +28,7 @@ public sealed class XlsWriterTests : IDisposable
             writer.Orientation = XlsOrientation.Landscape;
             writer.FitToWidth = 1;
             writer.WriteText("Titre", XlsStyles.GroupTitleText);
+            writer.WriteDateNormal(new DateTime(2026, 3, 4), XlsStyles.Normal);
             writer.NewLine();
             writer.WriteNumber(12.5m, XlsStyles.NormalNumber);
             writer.WriteNumber(DBNull.Value, XlsStyles.NormalInt);
@@ -52,6 +53,8 @@ public sealed class XlsWriterTests : IDisposable
         var rows = worksheet.Descendants<Row>().Select(r => r.Elements<Cell>().ToList()).ToList();
         Assert.Equal(3, rows.Count);
         Assert.Equal(("Titre", (uint)XlsStyles.GroupTitleText), (rows[0][0].CellValue!.Text, rows[0][0].StyleIndex!.Value));
+        // Une date en texte est une cellule de type chaîne, sinon le classeur est refusé.
+        Assert.Equal(("03/04/2026 00:00:00", CellValues.String), (rows[0][1].CellValue!.Text, rows[0][1].DataType?.Value));
         Assert.Equal(new[] { "12.5", "", "46085", "", "" }, rows[1].Select(c => c.CellValue?.Text ?? ""));
         Assert.Equal(new DateTime(2026, 3, 4), DateTime.FromOADate(double.Parse(rows[1][2].CellValue!.Text)));
         Assert.Equal((uint)XlsStyles.NormalDate, rows[1][2].StyleIndex!.Value);

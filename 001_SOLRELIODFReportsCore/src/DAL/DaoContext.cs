@@ -47,7 +47,7 @@ public class DaoContext
     
     public string GetDFReportPath(string dossierRegName)
     {
-        var settingsKey = _dfKey.OpenSubKey($"Settings\\{dossierRegName}\\Options\\");
+        using var settingsKey = _dfKey.OpenSubKey($"Settings\\{dossierRegName}\\Options\\");
         var userReportsPath = (string?)settingsKey?.GetValue("UserReportsPath");
         if (string.IsNullOrEmpty(userReportsPath)) return Path.Combine(Path.GetDirectoryName(Assembly.GetCallingAssembly().Location) ?? string.Empty, "DFReports");
         return Path.Combine(userReportsPath, "DFReports");

@@ -24,7 +24,7 @@ public static class FileHelper
     
     public static void ShellUri(string uri)
     {
-        var prc = new Process
+        using var prc = new Process
         {
             EnableRaisingEvents = false,
             StartInfo = { FileName = uri, UseShellExecute = true }

@@ -140,9 +140,13 @@ public class ReportParamDate : ReportParam<DateTime>, IReportParam
                 var year = GetYear(dates[0]);
                 var month = GetMonth(dates[1]);
                 var day = GetDay(dates[2]);
+                // lm en janvier et nm en décembre passent à l'année voisine.
+                if (dates[1] is "lm" or "nm" && month is 0 or 13) (year, month) = month == 0 ? (year - 1, 12) : (year + 1, 1);
                 var lastDayInMonth = DateTime.DaysInMonth(year, month);
-                if (day > lastDayInMonth) day = lastDayInMonth;
-                InitialValue = new DateTime(year, month, day);
+                // nd le dernier jour du mois donne le premier du mois suivant, et ld le premier jour
+                // donne le dernier du mois précédent.
+                if (day > lastDayInMonth) day = dates[2] == "nd" ? lastDayInMonth + 1 : lastDayInMonth;
+                InitialValue = dates[2] is "ld" or "nd" ? new DateTime(year, month, 1).AddDays(day - 1) : new DateTime(year, month, day);
                 Value = InitialValue;
             }
             catch (Exception)
