@@ -28,6 +28,7 @@ public class Ean13Tests
         Assert.False(Ean13.TryParse("4006381333932", out var bad));
         Assert.True(bad.IsEmpty());
         Assert.False(Ean13.TryParse("12345", out _));
+        Assert.False(Ean13.TryParse("40063813339A", out _));
         Assert.True(new Ean13("").IsEmpty());
     }
 

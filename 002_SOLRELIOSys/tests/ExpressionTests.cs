@@ -14,6 +14,8 @@ public class ExpressionTests
     [InlineData("(2+3)*4", 20)]
     [InlineData("10-4-3", 3)]
     [InlineData("-5+2", -3)]
+    [InlineData("5-(-3)", 8)]
+    [InlineData("max(1, -3)", 1)]
     [InlineData("7%3", 1)]
     [InlineData("a*3", 6)]
     [InlineData("fix(-2.7)", -2)]

@@ -87,6 +87,10 @@ namespace SOLRELIO.Sys.Expressions
                 else if (OperatorUtility.IsOperator(token))
                 {
                     // si le token courant est un opérateur
+                    // A minus that opens a parenthesis or an argument is a sign change, computed as
+                    // 0 - x so that it never takes an operand from outside.
+                    if (token == "-" && _currentTokenIndex > 0 && _inputTokens[_currentTokenIndex - 1] is "(" or ",")
+                        HandleNumber("0", toPostfix);
                     while (LastPendingVerbExecutesBefore(token))
                     {
                         // Operators of equal or higher precedence already waiting are applied
@@ -319,7 +323,7 @@ namespace SOLRELIO.Sys.Expressions
             CheckThereIsEnoughPendingValue(2);
             double values2 = PopValue();
             double values1 = PopValue();
-            return values1 > values2;
+            return values1 >= values2;
         }
         private double PerformFix(int argCount)
         {

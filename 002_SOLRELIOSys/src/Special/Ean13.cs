@@ -51,8 +51,7 @@ namespace SOLRELIO.Sys.Special
             }
             else
             {
-                // A 12-character string always passes this check, so its characters are not
-                // verified to be digits.
+                // A 12-character string passes this check when it holds only digits.
                 if (IsValidEan13(codeBar12or13) == false)
                     throw new ArgumentException($"'{codeBar12or13}' is not a valid EAN 13");
                 Country = CountryOf(codeBar12or13);
@@ -112,9 +111,9 @@ namespace SOLRELIO.Sys.Special
         /// <returns>True si la chaine est un codebar EAN-13 sinon false.</returns>
         public static bool IsValidEan13(string text)
         {
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(text) || !text.All(char.IsAsciiDigit))
                 return false;
-            // Any 12-character string is accepted, since the check digit will be computed.
+            // Any 12-digit string is accepted, since the check digit will be computed.
             if (text.Length == 12)
                 return true;
             if (text.Length != 13)
