@@ -1,5 +1,5 @@
 // Exemple : montant en toutes lettres, évaluation d'une expression et contrôle d'un EAN-13.
-// dotnet run --project 002_SOLRELIOSys/examples/SysExample -- 1973.45 "round(10/3, 2) + 1" 400638133393
+// dotnet run --project SOLRELIO.Sys/examples/SysExample -- 1973.45 "round(10/3, 2) + 1" 400638133393
 using System.Globalization;
 using SOLRELIO.Sys;
 using SOLRELIO.Sys.Expressions;

@@ -1,6 +1,6 @@
 // Exemple : un programme hôte enregistre la bibliothèque, ouvre un dossier et produit
 // chaque état valide en classeur .xlsx.
-// dotnet run --project 001_SOLRELIODFReportsCore/examples/DFReportsExample -- <dossier> <utilisateur> <mot de passe>
+// dotnet run --project SOLRELIO.DFReportsCore/examples/DFReportsExample -- <dossier> <utilisateur> <mot de passe>
 using Microsoft.Extensions.DependencyInjection;
 using SOLRELIO.DFReportsCore;
 using SOLRELIO.DFReportsCore.Interfaces;
