@@ -43,7 +43,7 @@ namespace SOLRELIO.DFReportsCore.DAL
 
             // Sorted by title after loading, so the order of files on disk does not matter.
             var list = new List<ReportInfo>();
-            list.AddRange(from m in (IEnumerable<ReportInfo>)reportInfos
+            list.AddRange(from m in reportInfos
                           orderby m.Title
                           select m);
             return list;
@@ -69,7 +69,7 @@ namespace SOLRELIO.DFReportsCore.DAL
 
                 var list = new List<IReportParam>();
                 // Index follows document order, starting at zero.
-                int num = 0;
+                int index = 0;
                 // Every child must be an element; a comment or text node inside Parameters makes
                 // the cast throw.
                 foreach (XmlElement childNode in xmlParams.ChildNodes)
@@ -79,13 +79,13 @@ namespace SOLRELIO.DFReportsCore.DAL
                     string name = childNode.Name;
                     // Missing attributes become empty strings, which count as "no format" in the
                     // checks below.
-                    string value = childNode.Attributes["Label"]?.Value ?? string.Empty;
-                    string value2 = childNode.Attributes["Type"]?.Value ?? string.Empty;
-                    string value3 = childNode.Attributes["Format"]?.Value ?? string.Empty;
-                    string value4 = childNode.Attributes["InitialValue"]?.Value ?? string.Empty;
-                    string value5 = childNode.Attributes["Description"]?.Value ?? string.Empty;
-                    IList<ReportParamOptionsItem> items = GetOptions(childNode.SelectSingleNode("Options"), value4);
-                    list.Add(CreateParam(num++, value2, name, value, value4, value3, value5, items));
+                    string label = childNode.Attributes["Label"]?.Value ?? string.Empty;
+                    string typeName = childNode.Attributes["Type"]?.Value ?? string.Empty;
+                    string format = childNode.Attributes["Format"]?.Value ?? string.Empty;
+                    string initialValue = childNode.Attributes["InitialValue"]?.Value ?? string.Empty;
+                    string description = childNode.Attributes["Description"]?.Value ?? string.Empty;
+                    IList<ReportParamOptionsItem> options = GetOptions(childNode.SelectSingleNode("Options"), initialValue);
+                    list.Add(CreateParam(index++, typeName, name, label, initialValue, format, description, options));
                 }
 
                 ReportInfo reportInfo = CreateReportInfo(file, xmlRoot);
@@ -121,10 +121,10 @@ namespace SOLRELIO.DFReportsCore.DAL
             foreach (XmlElement childNode in xmlOptions.ChildNodes)
             {
                 string label = childNode.Attributes["Label"]?.Value;
-                string text = childNode.Attributes["Value"]?.Value;
+                string value = childNode.Attributes["Value"]?.Value;
                 // The option whose Value equals InitialValue starts selected; with no match, none
                 // does.
-                list.Add(new ReportParamOptionsItem(label, text, text == initialValue));
+                list.Add(new ReportParamOptionsItem(label, value, value == initialValue));
             }
 
             return list;
