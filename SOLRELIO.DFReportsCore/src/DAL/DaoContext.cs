@@ -1,4 +1,3 @@
-using System.Data.Common;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Reflection;
@@ -23,9 +22,7 @@ public class DaoContext
 
     public string[] GetDossierRegNames()
     {
-        var values = new List<string>();
-        values.AddRange(_connectionsKey.GetValueNames().OrderBy(m => m));
-        return values.ToArray();
+        return _connectionsKey.GetValueNames().OrderBy(m => m).ToArray();
     }
 
     public bool Login(string dossierRegName, string username, string password)
@@ -64,9 +61,8 @@ public class DaoContext
     {
         if (string.IsNullOrEmpty(connectionString)) return string.Empty;
         var builder = new OleDbConnectionStringBuilder(connectionString);
-        DbConnectionStringBuilder conStrBuilder = builder;
-        conStrBuilder.Remove("provider");
-        conStrBuilder.Remove("datatypecompatibility");
+        builder.Remove("provider");
+        builder.Remove("datatypecompatibility");
         return builder.ConnectionString;
     }
 }

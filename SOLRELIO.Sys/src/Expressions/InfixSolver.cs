@@ -177,7 +177,7 @@ namespace SOLRELIO.Sys.Expressions
             if (toPostfix)
                 OutPostfixToken(token);
             else
-                PushValue((double)(GetValue(token) ?? double.NaN));
+                PushValue(GetValue(token) ?? double.NaN);
         }
 
         private void HandleOperator(string oper, bool toPostfix)
@@ -212,7 +212,6 @@ namespace SOLRELIO.Sys.Expressions
         }
         private void ComputeOperator(string oper)
         {
-            bool compare;
             // Comparisons push 1 for true and 0 for false; multi-character operators cannot be
             // tokenized by the shown separators.
             double value = oper switch
@@ -222,12 +221,12 @@ namespace SOLRELIO.Sys.Expressions
                 "*" => PerformMult(),
                 "/" => PerformDiv(),
                 "%" => PerformIntdiv(),
-                "=" => (compare = PerformEquals()) ? 1 : 0,
-                "<>" => (compare = PerformNotEquals()) ? 1 : 0,
-                "<" => (compare = PerformLess()) ? 1 : 0,
-                ">" => (compare = PerformGreater()) ? 1 : 0,
-                "<=" => (compare = PerformLessOrEquals()) ? 1 : 0,
-                ">=" => (compare = PerformGreaterOrEquals()) ? 1 : 0,
+                "=" => PerformEquals() ? 1 : 0,
+                "<>" => PerformNotEquals() ? 1 : 0,
+                "<" => PerformLess() ? 1 : 0,
+                ">" => PerformGreater() ? 1 : 0,
+                "<=" => PerformLessOrEquals() ? 1 : 0,
+                ">=" => PerformGreaterOrEquals() ? 1 : 0,
                 _ => throw new Exception("Opérateur inconnu: '" + oper + "'.")
             };
             PushValue(value);
