@@ -35,7 +35,7 @@ namespace SOLRELIO.DFReportsCore
 
         public XlsWriter(string path, string workSheetName)
         {
-            _doc = CreadeDocument(path);
+            _doc = CreateDocument(path);
             _worksheetPart = AddNewWorksheet(workSheetName);
             _curRow = null;
             _curRowIndex = 0;
@@ -216,7 +216,7 @@ namespace SOLRELIO.DFReportsCore
             EnsureAppendCurrentRow();
         }
 
-        private static SpreadsheetDocument CreadeDocument(string path)
+        private static SpreadsheetDocument CreateDocument(string path)
         {
             // The styles part is added before any sheet so that every StyleIndex written later
             // refers to this stylesheet.
@@ -282,7 +282,7 @@ namespace SOLRELIO.DFReportsCore
                 PatternType = PatternValues.Gray125
             });
             fills.Append(fill_Gray);
-            var fill_ = new Fill(new PatternFill(
+            var fill_Shaded = new Fill(new PatternFill(
                 new ForegroundColor()
                 {
                     Theme=3,Tint=0.79998168889431442
@@ -294,7 +294,7 @@ namespace SOLRELIO.DFReportsCore
                 PatternType = PatternValues.Solid
             });
 
-            fills.Append(fill_);
+            fills.Append(fill_Shaded);
 
             stylesheet.Append(fills);
 

@@ -13,7 +13,7 @@ namespace SOLRELIO.Sys.Special
         /// Built through the string constructor with null, so every part is set to an empty string
         /// by ClearData.
         /// </summary>
-        private static Ean13 _empty = new Ean13((string)null);
+        private static Ean13 _empty = new Ean13(null);
         public static Ean13 Empty { get { return _empty; } }
 
         public string Country { get; private set; }
@@ -252,23 +252,23 @@ namespace SOLRELIO.Sys.Special
             // The first digit selects which of the left digits 2 to 6 use the '0' table and which
             // use the '@' table.
             Byte bit = firstDigitList[firstDigit];
-            result.Append(GlypChar('!', firstDigit))
-                .Append(GlypChar('`', text, 1));
+            result.Append(GlyphChar('!', firstDigit))
+                .Append(GlyphChar('`', text, 1));
             // first bit mask
             int mask = 16;
             // remaining left digits
             for (int i = 2; i <= 6; i++)
             {
-                result.Append(GlypChar((bit & mask) == 0 ? '0' : '@', text, i));
+                result.Append(GlyphChar((bit & mask) == 0 ? '0' : '@', text, i));
                 mask >>= 1;
             }
             // center bars
             result.Append('|');
             // right digits
             for (int i = 7; i <= 11; i++)
-                result.Append(GlypChar('P', text, i));
+                result.Append(GlyphChar('P', text, i));
             // right bar
-            result.Append(GlypChar('p', text, 12));
+            result.Append(GlyphChar('p', text, 12));
             return result.ToString();
         }
         private static string CountryOf(string text)
@@ -283,11 +283,11 @@ namespace SOLRELIO.Sys.Special
         {
             return text.Substring(12, 1);
         }
-        private static char GlypChar(char tableStart, int digit)
+        private static char GlyphChar(char tableStart, int digit)
         {
             return (char)(tableStart + digit);
         }
-        private static char GlypChar(char tableStart, string text, int index)
+        private static char GlyphChar(char tableStart, string text, int index)
         {
             return (char)(tableStart + DigitOf(text, index));
         }
